@@ -10,7 +10,7 @@ namespace LanlaLor
     {
         // MAIN URL WHERE THE LIB IS STORED
         public const string URL_MAIN = "https://modules.example/get/lanlalor.html";
-        public const string URL_MODULE = "https://modules.example/get/";
+        public static string URL_MODULE = "https://modules.example/get/";
 
         public string SOLUTION_PLATFORM;
         public int SOLUTION_VERSION;

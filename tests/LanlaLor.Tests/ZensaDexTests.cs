@@ -8,6 +8,21 @@ namespace LanlaLor.Tests
         private readonly ZensaDex.HTTPCross http = new ZensaDex("tests", 1, "en").HTTP;
 
         [Fact]
+        public async Task GetModuleCachesOnlyTheCoreModules()
+        {
+            ZensaDex.URL_MODULE = EchoServer.Url + "get/";
+            var zensaDex = new ZensaDex("tests", 1, "en");
+
+            string core = await zensaDex.GetModule("zensadex");
+            Assert.Contains(" GET /get/zensadex\n", core);
+            Assert.Equal(core, await zensaDex.GetModule("ZensaDex"));
+            Assert.NotEqual(core, await zensaDex.GetModule("zensadex", preventCache: true));
+
+            string other = await zensaDex.GetModule("other");
+            Assert.NotEqual(other, await zensaDex.GetModule("other"));
+        }
+
+        [Fact]
         public async Task GetGivesTheTextOrBytesAndNothingOnAnErrorStatus()
         {
             Assert.Contains(" GET /page\n", await http.get(EchoServer.Url + "page"));
