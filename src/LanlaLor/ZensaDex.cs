@@ -165,7 +165,8 @@ namespace LanlaLor
 
             public string getCookie(string domain, string key)
             {
-                System.Net.CookieCollection cookieCollection = cookies.GetCookies(new Uri("http://" + domain));
+                domain = domain.Replace("http://", "").Replace("https://", "").TrimStart('.');
+                System.Net.CookieCollection cookieCollection = cookies.GetCookies(new Uri("https://" + domain));
                 cookieCollection.GetEnumerator().Reset();
                 foreach (System.Net.Cookie cookie in cookieCollection)
                 {

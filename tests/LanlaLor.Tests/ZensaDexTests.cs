@@ -78,6 +78,13 @@ namespace LanlaLor.Tests
 
             await http.get(EchoServer.Url + "?cookie=" + Uri.EscapeDataString("session=s1; path=/"));
             Assert.Equal("s1", http.getCookie("127.0.0.1", "session"));
+
+            http.setCookie("127.0.0.1", "token", "t1", "", "/", true);
+            Assert.Equal("t1", http.getCookie("127.0.0.1", "token"));
+
+            http.setCookie(".example.com", "site", "s", "", "/", false);
+            Assert.Equal("s", http.getCookie(".example.com", "site"));
+            Assert.Equal("s", http.getCookie("http://example.com", "site"));
         }
     }
 }
