@@ -28,19 +28,19 @@ namespace LanlaLor
         public static bool ClassHasMinimals(System.Reflection.MethodInfo[] existingMethods, System.Reflection.MethodInfo[] minMethods)
         {
             bool correct = true;
-            IDictionary<string, string> methodsOfList = new Dictionary<string, string>();
+            IDictionary<string, string> existingSignatures = new Dictionary<string, string>();
 
 
             foreach (var method in existingMethods)
             {
                 // Do the params of the function signature and arg type
-                string argsl = "";
+                string signature = "";
                 foreach (var par in method.GetParameters())
                 {
-                    argsl += method.ReturnType.Name + " > " + par.ParameterType.Name + " " + par.Name + " = " + par.HasDefaultValue + ", ";
+                    signature += method.ReturnType.Name + " > " + par.ParameterType.Name + " " + par.Name + " = " + par.HasDefaultValue + ", ";
                 }
-                if (!methodsOfList.ContainsKey(method.Name))
-                    methodsOfList.Add(method.Name, argsl);
+                if (!existingSignatures.ContainsKey(method.Name))
+                    existingSignatures.Add(method.Name, signature);
             }
 
             foreach (var method in minMethods)
@@ -51,17 +51,17 @@ namespace LanlaLor
 
 
                 // Do the params of the function signature and arg type
-                string argsl = "";
+                string signature = "";
                 foreach (var par in method.GetParameters())
                 {
-                    argsl += method.ReturnType.Name + " > " + par.ParameterType.Name + " " + par.Name + " = " + par.HasDefaultValue + ", ";
+                    signature += method.ReturnType.Name + " > " + par.ParameterType.Name + " " + par.Name + " = " + par.HasDefaultValue + ", ";
                 }
 
 
 
 
 
-                if (!methodsOfList.ContainsKey(method.Name))
+                if (!existingSignatures.ContainsKey(method.Name))
                     correct = false;
                 else
                 {
@@ -70,11 +70,11 @@ namespace LanlaLor
 
 
 
-                    string minMethodCheck = "";
-                    methodsOfList.TryGetValue(method.Name, out minMethodCheck);
+                    string existingSignature = "";
+                    existingSignatures.TryGetValue(method.Name, out existingSignature);
 
-                    // Check against the required mimmal's signature
-                    if (minMethodCheck != argsl)
+                    // Check against the required minimal's signature
+                    if (existingSignature != signature)
                         correct = false;
                 }
 
