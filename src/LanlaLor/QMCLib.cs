@@ -92,7 +92,7 @@ namespace LanlaLor
             foreach (char ch in data)
             {
                 i++;
-                int v = (int)ch;
+                int v = ch;
                 ret += ((ret != "") ? "," : "") + ((v * 2) + (len - i)).ToString();
             }
 
